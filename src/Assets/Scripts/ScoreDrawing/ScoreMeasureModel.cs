@@ -1,0 +1,11 @@
+namespace ScoreDrawing
+{
+    public enum BarLineDrawType
+    {
+        Normal,
+        End,
+        RepeatStart,
+        RepeatEnd,
+        Segment    
+    }
+}
