@@ -17,7 +17,7 @@ namespace ScoreDrawing
 			_height = info._lineInterval * 4 + (info._lineInterval * 4+info._staveInterval) * (info._staveCnt - 1);
 			_canvas = canvas;
 			_info = info;
-			if (type == BarLineDrawType.Norml) {
+			if (type == BarLineDrawType.Normal) {
 				NormalBarLine ();
 			} else if (type == BarLineDrawType.End) {
 				EndBarLine ();
