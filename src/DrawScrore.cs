@@ -1824,7 +1824,7 @@ namespace ScoreDrawing
                 {
                     if (measure + 1 <= startMeasure + addMeasure)
                     {
-                        addMeasure -= 2;
+                        addMeasure -= 1;
                         measuresNum--;
                     }
                 }
