@@ -37,6 +37,7 @@ namespace ScoreDrawing
             public float slope;
         }
         private List<List<BeamInfo>> beamsList = new List<List<BeamInfo>>();
+        private List<Text> stepTexts = new List<Text>();
         private const float MaxSlope = 0.1f;
         private float[] measureNotes;
         private int divisions = 0;
@@ -171,9 +172,38 @@ namespace ScoreDrawing
         {
             if (show)
             {
+                if (stepTexts.Count == 0)
+                {
+                    foreach (Measure measure in _measureList)
+                    {
+                        foreach (Note note in measure.GetNoteList())
+                        {
+                            if (note.drawObj == null || note.isRest)
+                                continue;
+                            Text txtStep = Object.Instantiate((Text)GameObject.Find("TextPrefab").GetComponent("Text"));
+                            txtStep.name = "txtStep";
+                            txtStep.text = note.step;
+                            txtStep.fontSize = (int)(_customInfo._lineInterval + 4);
+                            txtStep.color = Color.black;
+
+                            txtStep.transform.SetParent(GameObject.Find("scrollContent").transform);
+                            RectTransform stepTrans = txtStep.GetComponent<RectTransform>();
+                            stepTrans.anchorMin = new Vector2(0, 1f);
+                            stepTrans.anchorMax = new Vector2(0, 1f);
+                            stepTrans.localScale = new Vector3(1f, 1f, 1f);
+                            Vector3 headPos = note.drawObj.transform.localPosition;
+                            txtStep.transform.localPosition = new Vector3(headPos.x + _customInfo._lineInterval, headPos.y, 1f);
+                            stepTexts.Add(txtStep);
+                        }
+                    }
+                }
+                foreach (Text txtStep in stepTexts)
+                    txtStep.gameObject.SetActive(true);
             }
             else
             {
+                foreach (Text txtStep in stepTexts)
+                    txtStep.gameObject.SetActive(false);
             }
         }
 
@@ -268,7 +298,7 @@ namespace ScoreDrawing
             for (int i = 0; i < systemMeasuresList[systemID]; i++)
             {
                 //八度移位线时候考虑measure中标记
-                if (_measureList[i].octaveShift != 0)
+                if (_measureList[currentMeasure].octaveShift != 0)
                 {
                     Debug.Log("八度连线标记处理，小节：" + currentMeasure);
                     if (false == octFlag)
@@ -276,7 +306,7 @@ namespace ScoreDrawing
                         octaveShiftNode ocNode = new octaveShiftNode();
                         ocNode.startMeasureId = i;
                         ocNode.endMeasureId = i;
-                        ocNode.ocValue = _measureList[i].octaveShift;
+                        ocNode.ocValue = _measureList[currentMeasure].octaveShift;
                         octFlag = true;
                         ocNode.startPosition = measurePos;
                         ocList.Add(ocNode);
@@ -287,7 +317,7 @@ namespace ScoreDrawing
                         octaveShiftNode ocNode = ocList[ocList.Count - 1];
                         ocNode.endMeasureId = i;
                         ocNode.length = lengthForMeasures / _measureList.Count * (ocNode.endMeasureId - ocNode.startMeasureId + 1);
-                        if (_measureList[i].stopOctave)
+                        if (_measureList[currentMeasure].stopOctave)
                         {
                             octFlag = false;
                             Debug.Log("ocNode.Length:" + ocNode.length);
@@ -1035,7 +1065,7 @@ namespace ScoreDrawing
                         {
                             for (int i = 0; i < all_2; i++)
                             {
-                                if (beam.noteList[i].beamTypeList[number - 1].Equals("begin"))
+                                if (beam.noteList[i].beamTypeList[number].Equals("begin"))
                                 {
                                     Vector3 startP = items[0].crossPointList[items[0].noteList.IndexOf(beam.noteList[i])];
                                     if (beam.noteList[0].stem.GetDirection() == STEM_DIRECTION.UP)
@@ -1048,7 +1078,7 @@ namespace ScoreDrawing
                                     }
                                     beamPoints.Add(startP);
                                 }
-                                else if (beam.noteList[i].beamTypeList[number - 1].Equals("end"))
+                                else if (beam.noteList[i].beamTypeList[number].Equals("end"))
                                 {
                                     Vector3 stopP = items[0].crossPointList[items[0].noteList.IndexOf(beam.noteList[i])];
                                     if (beam.noteList[0].stem.GetDirection() == STEM_DIRECTION.UP)
@@ -1474,7 +1504,7 @@ namespace ScoreDrawing
             Debug.Log("DrawBarLine Start---systemid["+systemID+"]------>>>");
             for (int i = 0; i < systemMeasuresList[systemID]; i++)
             {
-                bLineLength += measureNotes[i];
+                bLineLength += measureNotes[currentMeasure + i];
             }
 
             if(!isSingleLineMode)
@@ -1512,11 +1542,11 @@ namespace ScoreDrawing
             {
                 if (!isSingleLineMode)
                 {
-                    xPos += (measureNotes[i] + 1) * noteLengthInSystem;  //小结线位置
+                    xPos += (measureNotes[currentMeasure + i] + 1) * noteLengthInSystem;  //小结线位置
                 }
                 else
                 {
-                    xPos += (measureNotes[i]) * noteLengthInSystem;
+                    xPos += (measureNotes[currentMeasure + i]) * noteLengthInSystem;
                 }
 
                 tempMeasure = measuresListInSystem[systemID][i];
@@ -1778,7 +1808,7 @@ namespace ScoreDrawing
 
             if (_customMeasuresPerSystem > 0)
             {
-                if (startMeasure + _customMeasuresPerSystem - 1 <= _measureList.Count)
+                if (startMeasure + _customMeasuresPerSystem - 1 < _measureList.Count)
                     return _customMeasuresPerSystem;
             }
             int minNoteTypeCount = 1;

@@ -37,6 +37,14 @@ public abstract class SceneTest
         return new DrawScrore(new Score(File.ReadAllText(path ?? ScorePath)), control.canvas, control.notePrefabs);
     }
 
+    // The example's score, edited, in a file of its own.
+    protected static string Edited(string name, Func<string, string> edit)
+    {
+        string path = Path.Combine(Path.GetTempPath(), "score-" + name + ".musicxml");
+        File.WriteAllText(path, edit(File.ReadAllText(ScorePath)));
+        return path;
+    }
+
     protected static List<GameObject> Drawn()
     {
         Transform content = GameObject.Find("scrollContent").transform;
@@ -125,17 +133,10 @@ public class DrawingTests : SceneTest
         DrawScrore viewer = Viewer();
         viewer.Draw(new Vector2(100, Top));
         float at96 = viewer.ScrollSpeed();
-        viewer = Viewer(WithTempo(48));
+        viewer = Viewer(Edited("tempo48", xml => xml.Replace("tempo=\"96\"", "tempo=\"48\"")));
         viewer.Draw(new Vector2(100, Top));
         Assert.True(at96 > 0);
         Assert.Equal(at96 / 2, viewer.ScrollSpeed(), 3);
-    }
-
-    protected static string WithTempo(int tempo)
-    {
-        string path = Path.Combine(Path.GetTempPath(), "score-" + tempo + ".musicxml");
-        File.WriteAllText(path, File.ReadAllText(ScorePath).Replace("tempo=\"96\"", "tempo=\"" + tempo + "\""));
-        return path;
     }
 
     [Fact]
@@ -192,5 +193,83 @@ public class DrawingTests : SceneTest
         NoteControl rest = UnityEngine.Object.Instantiate(Scene.NotePrefab<SpriteRenderer>()).GetComponent<NoteControl>();
         rest.SetNoteAppearance(new MusicXml.Note("whole", 1, 1, 4, 1), "1");
         Assert.Equal((true, false, "休止符"), (rest.rest.activeSelf, rest.noteHead.activeSelf, rest.rest.GetComponent<SpriteRenderer>().sprite.name));
+    }
+}
+
+public class DrawingFixTests : SceneTest
+{
+    [Fact]
+    public void ForwardRepeatAtASystemsStartMirrorsTheRepeatEnd()
+    {
+        Start();
+        List<VectorLine> barlines = Lines("Normal Barline").Where(l => SystemOf(Points(l)[0].y) == 1).ToList();
+        Assert.Equal(new[] { 100f, 103, 106, 115, 2148 }, barlines.Select(l => Points(l)[0].x));
+        List<Image> dots = Images("圆").Where(i => SystemOf(i.transform.localPosition.y) == 1).ToList();
+        Assert.Equal(4, dots.Count);
+        Assert.All(dots, d => Assert.Equal(130, d.transform.localPosition.x));
+    }
+
+    [Fact]
+    public void LaterSystemsAreSpacedAndShiftedByTheirOwnMeasures()
+    {
+        Start();
+        Assert.All(Notes(), n => Assert.InRange(n.transform.localPosition.x, 100, 2148));
+        VectorLine octave = Lines("octave shift").Single();
+        Assert.Equal(2, SystemOf(octave.rectTransform.localPosition.y));
+        Assert.Equal(new[] { "8", "va" }, Texts().Where(t => t.tag == "octave shift").Select(t => t.text));
+    }
+
+    [Fact]
+    public void MeasuresPerSystemKeepsTheLastSystemInsideTheScore()
+    {
+        DrawScrore viewer = Viewer(Edited("five", xml => string.Join("\n", xml.Split('\n').Where(l => !l.Contains("<measure number=\"5\"")))));
+        viewer.SetMeasuresPerSystem(2);
+        viewer.Draw(new Vector2(100, Top));
+        Assert.Equal(3, viewer.GetSystemCount());
+        Assert.Equal(new[] { 1, 1, 2, 2, 3 }, new[] { 0, 1, 2, 3, 4 }.Select(viewer.GetSystemNumber));
+    }
+
+    [Fact]
+    public void SixteenthBeamOfAnEighthAndTwoSixteenthsIsDrawn()
+    {
+        Start();
+        List<VectorLine> beams = Lines("beam").Where(l => SystemOf(Points(l)[0].y) == 0).ToList();
+        Assert.Equal(3, beams.Count);
+        // The sixteenth beam lies under the eighth beam's second segment.
+        Assert.Contains(beams, b => beams.Any(p => p != b && Points(p)[1].x == Points(b)[1].x && Points(p)[2].x == Points(b)[2].x));
+    }
+
+    [Fact]
+    public void ShowNoteStepShowsAndHidesTheStepOfEachNote()
+    {
+        DrawScrore viewer = Viewer();
+        viewer.Draw(new Vector2(100, Top));
+        viewer.ShowNoteStep(true);
+        List<Text> steps = Texts().Where(t => t.name == "txtStep").ToList();
+        Assert.Equal(Notes().Count(n => !n.rest.activeSelf), steps.Count);
+        Assert.Contains(steps, t => t.text == "G" && t.transform.localPosition.y == Top - 3 * Line);
+        Assert.All(steps, t => Assert.Contains(Notes(), n => n.transform.localPosition.y == t.transform.localPosition.y
+            && n.transform.localPosition.x + Line == t.transform.localPosition.x));
+        viewer.ShowNoteStep(false);
+        Assert.DoesNotContain(Texts(), t => t.name == "txtStep");
+        viewer.ShowNoteStep(true);
+        Assert.Equal(steps.Count, Texts().Count(t => t.name == "txtStep"));
+    }
+
+    [Fact]
+    public void DrawInfoSystemIntervalAndZoomSetTheNextDraw()
+    {
+        DrawScrore viewer = Viewer();
+        StaveDrawInfo info = new StaveDrawInfo();
+        viewer.SetDrawInfo(info);
+        Assert.Same(info, viewer.GetDrawInfo());
+        Staves staves = new Staves(info, GameObject.Find("staffCanvas").GetComponent<Canvas>());
+        staves.AdjustLineInterval(40);
+        staves.AdjustStaveInterval(200);
+        viewer.SetSystemInterval(1000);
+        Assert.Equal(5000, viewer.Draw(new Vector2(100, Top)));
+        List<float> tops = Lines("stave").Where(l => Points(l)[0].x == 100).Select(l => Points(l)[0].y).ToList();
+        Assert.Equal(new[] { Top, Top - 40, Top - 80, Top - 120, Top - 160, Top - 360, Top - 400, Top - 440, Top - 480, Top - 520 }, tops.Take(10));
+        Assert.Contains(Top - 1000, tops);
     }
 }

@@ -62,8 +62,9 @@ namespace ScoreDrawing
 		}
 		void RptStartBarLine ()
 		{
+			RptEndBarLine (-1);
 		}
-		void RptEndBarLine ()
+		void RptEndBarLine (int side = 1)
 		{
 			List<Vector3> list = new List<Vector3> ();
 			list.Add(_linePosition);
@@ -71,18 +72,18 @@ namespace ScoreDrawing
 			LineUtils.Line (_canvas, "Normal Barline", list, Color.black, 3);
 			list.Clear();
 
-			list.Add(new Vector3(_linePosition.x - 3,_linePosition.y));
-			list.Add(new Vector3(_linePosition.x - 3,_linePosition.y - _height,0));
+			list.Add(new Vector3(_linePosition.x - 3 * side,_linePosition.y));
+			list.Add(new Vector3(_linePosition.x - 3 * side,_linePosition.y - _height,0));
 			LineUtils.Line (_canvas, "Normal Barline", list, Color.black, 3);
 			list.Clear();
 
-			list.Add(new Vector3(_linePosition.x - 6,_linePosition.y));
-			list.Add(new Vector3(_linePosition.x - 6,_linePosition.y - _height,0));
+			list.Add(new Vector3(_linePosition.x - 6 * side,_linePosition.y));
+			list.Add(new Vector3(_linePosition.x - 6 * side,_linePosition.y - _height,0));
 			LineUtils.Line (_canvas, "Normal Barline", list, Color.black, 3);
 			list.Clear();
 
-			list.Add(new Vector3(_linePosition.x - 15,_linePosition.y));
-			list.Add(new Vector3(_linePosition.x - 15,_linePosition.y - _height,0));
+			list.Add(new Vector3(_linePosition.x - 15 * side,_linePosition.y));
+			list.Add(new Vector3(_linePosition.x - 15 * side,_linePosition.y - _height,0));
 			LineUtils.Line (_canvas, "Normal Barline", list, Color.black, 3);
 
 
@@ -94,7 +95,7 @@ namespace ScoreDrawing
 			rect.anchorMin = new Vector2 (0, 1);
 			rect.anchorMax = new Vector2 (0, 1);
 			_line.transform.localScale = new Vector3 (1, 1, 1);
-			_line.transform.localPosition = new Vector3 (_linePosition.x - 30, _linePosition.y - 1.5f * _info._lineInterval, 0);
+			_line.transform.localPosition = new Vector3 (_linePosition.x - 30 * side, _linePosition.y - 1.5f * _info._lineInterval, 0);
 			_line.color = Color.black;
 
 
@@ -106,7 +107,7 @@ namespace ScoreDrawing
 			rect.anchorMin = new Vector2 (0, 1);
 			rect.anchorMax = new Vector2 (0, 1);
 			_line.transform.localScale = new Vector3 (1, 1, 1);
-			_line.transform.localPosition = new Vector3 (_linePosition.x - 30, _linePosition.y - 2.5f * _info._lineInterval, 0);
+			_line.transform.localPosition = new Vector3 (_linePosition.x - 30 * side, _linePosition.y - 2.5f * _info._lineInterval, 0);
 			_line.color = Color.black;
 
 			if(_info._staveCnt >1){
@@ -118,7 +119,7 @@ namespace ScoreDrawing
 				rect.anchorMin = new Vector2 (0, 1);
 				rect.anchorMax = new Vector2 (0, 1);
 				_line.transform.localScale = new Vector3 (1, 1, 1);
-				_line.transform.localPosition = new Vector3 (_linePosition.x - 30, _linePosition.y - 1.5f * _info._lineInterval -4*_info._lineInterval -_info._staveInterval, 0);
+				_line.transform.localPosition = new Vector3 (_linePosition.x - 30 * side, _linePosition.y - 1.5f * _info._lineInterval -4*_info._lineInterval -_info._staveInterval, 0);
 				_line.color = Color.black;
 
 
@@ -130,7 +131,7 @@ namespace ScoreDrawing
 				rect.anchorMin = new Vector2 (0, 1);
 				rect.anchorMax = new Vector2 (0, 1);
 				_line.transform.localScale = new Vector3 (1, 1, 1);
-				_line.transform.localPosition = new Vector3 (_linePosition.x - 30, _linePosition.y - 2.5f * _info._lineInterval -4*_info._lineInterval -_info._staveInterval, 0);
+				_line.transform.localPosition = new Vector3 (_linePosition.x - 30 * side, _linePosition.y - 2.5f * _info._lineInterval -4*_info._lineInterval -_info._staveInterval, 0);
 				_line.color = Color.black;
 			}
 	

@@ -31,13 +31,13 @@ namespace ScoreDrawing {
         //调整谱表间距（点击放大缩小按钮使用）
         public void AdjustStaveInterval(float interval)
         {
-
+            _info._staveInterval = interval;
         }
 
         //调整行间距（点击放大缩小按钮使用）
         public void AdjustLineInterval(float interval)
         {
-
+            _info._lineInterval = interval;
         }
     }
 }
