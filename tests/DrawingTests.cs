@@ -149,6 +149,17 @@ public class DrawingTests : SceneTest
     }
 
     [Fact]
+    public void TheButtonHandlerLogsItsLine()
+    {
+        StringWriter log = new StringWriter();
+        TextWriter error = Console.Error;
+        Console.SetError(log);
+        try { Scene.Build(ScorePath, false).onCLick(); }
+        finally { Console.SetError(error); }
+        Assert.Equal("sdfsdfsdfdsfdf", log.ToString().Trim());
+    }
+
+    [Fact]
     public void NoteStatesColourTheActivePartsOfADrawnNote()
     {
         Start();
