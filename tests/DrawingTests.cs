@@ -90,6 +90,11 @@ public class DrawingTests : SceneTest
         NoteControl middleC = Notes().Single(n => n.transform.localPosition.y == Top - 5 * Line);
         Assert.Contains(Lines("AddLine"), l => Points(l)[0].y == Top - 5 * Line && Points(l)[0].x < middleC.transform.localPosition.x && Points(l)[1].x > middleC.transform.localPosition.x);
         Assert.Contains(Notes(), n => n.rest.activeSelf && n.rest.GetComponent<Image>().sprite.name == "四分休止符");
+        Assert.Contains(Notes(), n => n.stemDown.activeSelf);
+        Assert.Contains(Notes(), n => n.tailUp.activeSelf && n.tailUp.GetComponent<Image>().sprite.name == "十六分音符符尾");
+        // The chord C5 E5 G5 under the 8va: three heads a line interval apart in one column.
+        Assert.Contains(Notes().Where(n => !n.rest.activeSelf).GroupBy(n => (n.transform.localPosition.x, SystemOf(n.transform.localPosition.y))), c => c.Select(n => n.transform.localPosition.y).OrderBy(y => y)
+            .SequenceEqual(new[] { Top - 2 * SystemHeight - 5 * Line, Top - 2 * SystemHeight - 4 * Line, Top - 2 * SystemHeight - 3 * Line }));
         Assert.Contains(Notes(), n => n.pointUp.activeSelf);
         Assert.Contains(Notes(), n => n.flat.activeSelf);
         Assert.Contains(Notes(), n => n.natural.activeSelf);
@@ -100,7 +105,7 @@ public class DrawingTests : SceneTest
         Assert.All(curves, c => Assert.Equal(51, c.points2.Count));
         Assert.True(Lines("beam").Count >= 3);
 
-        // The end barline: three thin lines and one 15 to the left of the last.
+        // The last system: its opening barline, then the end barline: the heavy part (three lines 3 apart) and the thin line 15 to its left.
         List<float> ends = Lines("Normal Barline").Where(l => SystemOf(Points(l)[0].y) == 4).Select(l => Points(l)[0].x).ToList();
         Assert.Equal(new[] { 100f, 2148, 2145, 2142, 2133 }, ends);
     }
