@@ -51,7 +51,6 @@ public static class Scene
             child.SetActive(part == "noteHead");
             typeof(NoteControl).GetField(part).SetValue(noteControl, child);
         }
-        prefab.SetActive(true);
         return prefab;
     }
 
