@@ -1230,7 +1230,7 @@ namespace ScoreDrawing
                 {
                     float h = (int)height;
                     float x = position.x;
-                    float additionalLineBasePos = -info._staveInterval - info._lineInterval;
+                    float additionalLineBasePos = -info._staveInterval - 3 * info._lineInterval;
                     if(note.isChord)
                     {
                         Note additionalNote = note.prevNote;
@@ -1243,9 +1243,9 @@ namespace ScoreDrawing
                         x = additionalNote.drawObj.transform.localPosition.x;
                     }
 
-                    if (h >= -info._staveInterval - info._lineInterval)
+                    if (h >= -info._staveInterval - 3 * info._lineInterval)
                     {
-                        while (h >= -info._staveInterval - info._lineInterval)
+                        while (h >= -info._staveInterval - 3 * info._lineInterval)
                         {
                             List<Vector3> additionalLinePos = new List<Vector3>();
                             additionalLinePos.Add(new Vector3(x - scale * info._lineInterval, position.y + additionalLineBasePos, 0));
@@ -1255,10 +1255,10 @@ namespace ScoreDrawing
                             additionalLineBasePos += info._lineInterval;
                         }
                     }
-                    else if (h <= -info._staveInterval - 5*info._lineInterval)
+                    else if (h <= -info._staveInterval - 9*info._lineInterval)
                     {
-                        additionalLineBasePos = -info._staveInterval - 5 * info._lineInterval;
-                        while (h <= -info._staveInterval - 5 * info._lineInterval)
+                        additionalLineBasePos = -info._staveInterval - 9 * info._lineInterval;
+                        while (h <= -info._staveInterval - 9 * info._lineInterval)
                         {
                             List<Vector3> additionalLinePos = new List<Vector3>();
                             additionalLinePos.Add(new Vector3(x - scale * info._lineInterval, position.y + additionalLineBasePos, 0));

@@ -273,6 +273,18 @@ public class DrawingFixTests : SceneTest
     }
 
     [Fact]
+    public void BassStaffLedgerLinesStartOutsideTheBassStaff()
+    {
+        // The chord G2 D3 of measure 1 made G2 C4: G2 on the bass staff's bottom line, middle C just above the bass staff.
+        Viewer(Edited("bassC4", xml => xml.Replace("<chord/><pitch><step>D</step><octave>3</octave>", "<chord/><pitch><step>C</step><octave>4</octave>")))
+            .Draw(new Vector2(100, Top));
+        float bassTop = Top - 160 - 4 * Line;
+        List<float> ledgers = Lines("AddLine").Select(l => Points(l)[0].y).ToList();
+        Assert.Equal(new[] { Top - 5 * Line, bassTop + Line }, ledgers.Where(y => SystemOf(y) == 0).OrderByDescending(y => y));
+        Assert.Empty(ledgers.Intersect(Lines("stave").Select(l => Points(l)[0].y)));
+    }
+
+    [Fact]
     public void DrawInfoSystemIntervalAndZoomSetTheNextDraw()
     {
         DrawScrore viewer = Viewer();
