@@ -77,7 +77,7 @@ public static class Scene
             VectorLineObject line = g.GetComponent<VectorLineObject>();
             NoteControl note = g.GetComponent<NoteControl>();
             if (line != null)
-                output.WriteLine("line " + at + " points " + string.Join(" ", line.vectorLine.points2.Select(p => (Vector2)(g.transform.localPosition + p)))
+                output.WriteLine("line " + at + " points " + string.Join(" ", line.vectorLine.points2.Select(p => (Vector2)(g.transform.localPosition + (Vector3)p)))
                     + " width " + (line.vectorLine.widths == null ? line.vectorLine.lineWidth.ToString() : string.Join(",", line.vectorLine.widths)));
             else if (note != null)
                 output.WriteLine("note " + at + " parts " + string.Join(" ", NoteParts.Select(p => (GameObject)typeof(NoteControl).GetField(p).GetValue(note))

@@ -63,7 +63,7 @@ public abstract class SceneTest
 
     // A line's points in content coordinates.
     protected static List<Vector2> Points(VectorLine line) =>
-        line.points2.Select(p => (Vector2)(line.rectTransform.localPosition + p)).ToList();
+        line.points2.Select(p => (Vector2)(line.rectTransform.localPosition + (Vector3)p)).ToList();
 
     protected static int SystemOf(float y) => (int)((Top - y) / SystemHeight);
 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using MusicXml;
 using Xunit;
@@ -104,6 +105,27 @@ public class ScoreTests
         Assert.True(notes[1].isTieStop);
         Assert.Equal((MusicXml.Note.SLUR_STATE.STOP, MusicXml.Note.SLUR_POSITION.DOWN), (notes[1].slurState, notes[1].slurPosition));
         Assert.Equal((true, false), (notes[0].needPrintObject, notes[2].needPrintObject));
+    }
+
+    [Fact]
+    public void OmittedOptionalAttributesTakeTheirDefaultsAndOffsetsReadAlikeInEveryCulture()
+    {
+        string content = "<attributes><divisions>2</divisions><time><beats>3</beats><beat-type>4</beat-type></time><clef><sign>F</sign><line>4</line></clef></attributes>"
+            + "<direction><direction-type><words default-x=\"5.5\" default-y=\"-20.25\">dolce</words></direction-type></direction>"
+            + Note("<beam>begin</beam><notations><slur type=\"start\"/></notations>");
+        CultureInfo culture = CultureInfo.CurrentCulture, comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        (comma.NumberFormat.NumberDecimalSeparator, comma.NumberFormat.NumberGroupSeparator) = (",", ".");
+        CultureInfo.CurrentCulture = comma;
+        try
+        {
+            var measures = Read("<measure number=\"X1\">" + content + "</measure><measure number=\"1\"/><measure number=\"1X\"/>").GetPart(1).GetMeasureList();
+            Assert.Equal(new[] { 0, 1, 2 }, measures.Select(m => m.MeasureNumber));
+            Assert.Equal(("F", 4), (measures[0].clefs[0].sign, measures[0].clefs[0].line));
+            Assert.Equal((5.5f, -20.25f), (measures[0].directionList[0].defaultX, measures[0].directionList[0].defaultY));
+            MusicXml.Note note = measures[0].GetNoteList()[0];
+            Assert.Equal((true, MusicXml.Note.SLUR_POSITION.DOWN, 1), (note.hasSlur, note.slurPosition, note.beamNumberList.Single()));
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]

@@ -125,16 +125,16 @@ namespace MusicXml {
 								slurState = SLUR_STATE.START;
 							else if (child.Attribute(DTD.Note.ATTR_TYPE).Value == "stop")
 								slurState = SLUR_STATE.STOP;
-							if (child.Attribute(DTD.Note.ATTR_ORIENTATION).Value == "under")
+							if ((string)child.Attribute(DTD.Note.ATTR_ORIENTATION) == "under")
 								slurPosition = SLUR_POSITION.DOWN;
-							else if (child.Attribute(DTD.Note.ATTR_ORIENTATION).Value == "over")
+							else if ((string)child.Attribute(DTD.Note.ATTR_ORIENTATION) == "over")
 								slurPosition = SLUR_POSITION.UP;
 						}
 					}
 				} else if (ele.Name == DTD.Note.ELE_BEAM) {
 					hasBeam = true;
 					beamTypeList.Add(ele.Value);
-					beamNumberList.Add(int.Parse(ele.Attribute(DTD.Note.ATTR_NUMBER).Value));
+					beamNumberList.Add(int.Parse((string)ele.Attribute(DTD.Note.ATTR_NUMBER) ?? "1"));
 				} else if (ele.Name == DTD.Note.ELE_LYRIC) {
 					XElement child;
 					foreach(var node in ele.Nodes()) {

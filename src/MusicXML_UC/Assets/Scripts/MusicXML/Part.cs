@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 using System.Collections.Generic;
 
@@ -315,8 +316,9 @@ namespace MusicXml
         //解析measure
         private bool _ParseMeasure()
         {
-            _measureNumber = int.Parse(_content.Attribute(DTD.Measure.ATTR_NUMBER).Value);
-            width = _content.Attribute(DTD.Measure.ATTR_WIDTH).Value;
+            if (!int.TryParse(_content.Attribute(DTD.Measure.ATTR_NUMBER).Value, out _measureNumber) && prevMeasure != null)
+                _measureNumber = prevMeasure.MeasureNumber + 1;
+            width = (string)_content.Attribute(DTD.Measure.ATTR_WIDTH);
 
             foreach (XElement element in _content.Elements())
             {
@@ -404,14 +406,14 @@ namespace MusicXml
                                             if(yAttr == null)
                                                  dirInfo.defaultX = (float)0;
                                             else
-                                                 dirInfo.defaultX = float.Parse(yAttr.Value);
+                                                 dirInfo.defaultX = float.Parse(yAttr.Value, CultureInfo.InvariantCulture);
                                         }else
-                                                dirInfo.defaultX = float.Parse(xAttr.Value);
+                                                dirInfo.defaultX = float.Parse(xAttr.Value, CultureInfo.InvariantCulture);
                                      XAttribute wAttr = e1.Attribute("default-y");
                                         if(wAttr == null)
                                             dirInfo.defaultY = (float)0;
                                         else
-                                            dirInfo.defaultY = float.Parse(e1.Attribute("default-y").Value);
+                                            dirInfo.defaultY = float.Parse(e1.Attribute("default-y").Value, CultureInfo.InvariantCulture);
                                 
                                 }
                                 else if (e1.Name == DTD.Measure.ELE_DIRECTION_DIRECTION_TYPE_DYNAMICS)
@@ -553,13 +555,13 @@ namespace MusicXml
 
                                 if (e1.Name == DTD.Measure.ELE_ATTRIBUTES_CLEF_SIGN)
                                 {
-                                    int num = int.Parse(e.Attribute(DTD.Measure.ATTR_NUMBER).Value);
+                                    int num = int.Parse((string)e.Attribute(DTD.Measure.ATTR_NUMBER) ?? "1");
                                     if (num - 1 >= 0)
                                         clefs[num - 1].sign = e1.Value;
                                 }
                                 else if (e1.Name == DTD.Measure.ELE_ATTRIBUTES_CLEF_LINE)
                                 {
-                                    int num = int.Parse(e.Attribute(DTD.Measure.ATTR_NUMBER).Value);
+                                    int num = int.Parse((string)e.Attribute(DTD.Measure.ATTR_NUMBER) ?? "1");
                                    if (num - 1 >= 0)
                                     clefs[num - 1].line = int.Parse(e1.Value);
                                 }
