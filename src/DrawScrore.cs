@@ -317,6 +317,7 @@ namespace ScoreDrawing
                         octaveShiftNode ocNode = ocList[ocList.Count - 1];
                         ocNode.endMeasureId = i;
                         ocNode.length = lengthForMeasures / _measureList.Count * (ocNode.endMeasureId - ocNode.startMeasureId + 1);
+                        ocList[ocList.Count - 1] = ocNode;
                         if (_measureList[currentMeasure].stopOctave)
                         {
                             octFlag = false;
@@ -417,7 +418,7 @@ namespace ScoreDrawing
                         {
                             foreach(tieListNode tNode in tieList)
                             {
-                                if(tNode.tieNodes.Count == 1)
+                                if(tNode.tieNodes.Count == 1 && tNode.tieNodes[0].step == note.step && tNode.tieNodes[0].octave == note.octave)
                                     tNode.tieNodes.Add(noteListInSystem[i]);
                             }
                         }
@@ -440,7 +441,7 @@ namespace ScoreDrawing
                     {
                         foreach (List<Note> slur in slurList)
                         {
-                            if (slur.Count == 1)
+                            if (slur.Count == 1 && slur[0].slurNumber == note.slurNumber)
                                 slur.Add(note);
                         }
                     }
@@ -884,7 +885,7 @@ namespace ScoreDrawing
                             {
                                 if (item.beamNumberList.Count < count)
                                     continue;
-                                if (item.beamTypeList[count-1].Equals("begin") || item.beamTypeList[count-1].Equals("forward hook") || item.beamTypeList[count-1].Equals("backward hook"))
+                                if ((item.beamTypeList[count-1].Equals("begin") || item.beamTypeList[count-1].Equals("forward hook") || item.beamTypeList[count-1].Equals("backward hook")) && beamsList[total].Count < count)
                                 {
                                     beamsList[total].Add(new BeamInfo());
                                     beamsList[total][count-1].noteList = new List<Note>();
@@ -1095,7 +1096,7 @@ namespace ScoreDrawing
                         }
                     }
                     List<Vector3> singleBeamPoints = new List<Vector3>();
-                    for (int i = 0; i < beamPoints.Count - 1; i++)
+                    for (int i = 0; i < beamPoints.Count - 1; i += number == 0 ? 1 : 2)
                     {
                         singleBeamPoints.Clear();
                         singleBeamPoints.Add(new Vector3(beamPoints[i].x, beamPoints[i].y + beam_y, beamPoints[i].z));
@@ -1295,7 +1296,7 @@ namespace ScoreDrawing
                     note.lyricObj.fontSize = 40;
                     note.lyricObj.color = new Color32(60, 60, 60, 255);
                 }
-                lyricYpos = position.y - info._lineInterval * 5 - info._staveInterval + note.lyricObj.fontSize / 2;
+                lyricYpos += position.y - info._lineInterval * 5 - info._staveInterval + note.lyricObj.fontSize / 2;
                 note.lyricObj.transform.localPosition = new Vector3(position.x - note.lyricObj.fontSize / 3, lyricYpos, position.z - 10);
             }
 
@@ -1681,7 +1682,10 @@ namespace ScoreDrawing
                         xPosition += tempClef.rectTransform.rect.width * (tempClef.rectTransform.localScale.x + 0.2f);
                     if (fifth != "0")
                     {
-                        switch (int.Parse(fifth))
+                        int[] keyHalfLines = int.Parse(fifth) > 0 ? new int[] { 0, -3, 1, -2, -5, -1, -4 } : new int[] { 0, 3, -1, 2, -2, 1, -3 }; //调号中每个升降号与第一个相差的半个线间距
+                        for (int k = 0; k < Mathf.Abs(int.Parse(fifth)); k++)
+                        {
+                        switch (int.Parse(fifth) > 0 ? 1 : -1)
                         {
                             case 1:
                                 tempClef = Object.Instantiate((UnityEngine.UI.Image)GameObject.Find("ImagePrefab").GetComponent("Image"));
@@ -1692,7 +1696,7 @@ namespace ScoreDrawing
                                 tempTrans.anchorMin = new Vector2(0.0f, 1.0f);
                                 tempTrans.anchorMax = new Vector2(0.0f, 1.0f);
                                 tempClef.transform.localScale = new Vector3(1f, 1f, 1f);
-                                tempClef.transform.localPosition = new Vector3(xPosition, info.startPos.y - info._staveInterval * staffId - info._lineInterval * 2 * staffId, 0);
+                                tempClef.transform.localPosition = new Vector3(xPosition, info.startPos.y - info._staveInterval * staffId - info._lineInterval * 5 * staffId + keyHalfLines[k] * info._lineInterval / 2, 0);
                                 tempClef.color = Color.black;
                                 break;
                             case -1:
@@ -1705,7 +1709,7 @@ namespace ScoreDrawing
                                 tempTrans.anchorMax = new Vector2(0.0f, 1.0f);
 
                                 tempClef.transform.localScale = new Vector3(1f, 1f, 1f);
-                                tempClef.transform.localPosition = new Vector3(xPosition, info.startPos.y - 15 - (info._lineInterval * 4 + info._staveInterval) - info._lineInterval * staffId, 0);
+                                tempClef.transform.localPosition = new Vector3(xPosition, info.startPos.y - 15 - 2 * info._lineInterval - (info._lineInterval * 5 + info._staveInterval) * staffId + keyHalfLines[k] * info._lineInterval / 2, 0);
                                 tempClef.color = Color.black;
                                 break;
                             default:
@@ -1713,6 +1717,7 @@ namespace ScoreDrawing
                         }
 
                         xPosition += 15;
+                        }
                     }
 
                     if (firstSystem) //拍号
@@ -1890,7 +1895,7 @@ namespace ScoreDrawing
             int firstMeaNotes = 0;
             foreach (Note note in _measureList[0].GetNoteList())
             {
-                if (note.staff.Equals("1"))
+                if (note.staff.Equals("1") && !note.isChord)
                     firstMeaNotes += int.Parse(note.duration);
             }
 

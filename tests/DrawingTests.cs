@@ -256,6 +256,53 @@ public class DrawingFixTests : SceneTest
     }
 
     [Fact]
+    public void TwoSixteenthBeamsInOneBeamGroupAreDrawnApart()
+    {
+        // The eighth A4 of measure 1 made two sixteenths: the group is A A B C, sixteenth beams under A A and under B C.
+        string eighth = "<duration>2</duration><type>eighth</type><stem>up</stem><staff>1</staff><beam number=\"1\">begin</beam></note>";
+        Viewer(Edited("sixteenths", xml => xml.Replace(eighth, eighth.Replace("2", "1").Replace("eighth", "16th").Replace("</beam>", "</beam><beam number=\"2\">begin</beam>")
+            + "<note><pitch><step>A</step><octave>4</octave></pitch>" + eighth.Replace("2", "1").Replace("eighth", "16th").Replace("begin", "continue").Replace("</beam>", "</beam><beam number=\"2\">end</beam>"))))
+            .Draw(new Vector2(100, Top));
+        List<(float, float)> spans = Lines("beam").Where(l => SystemOf(Points(l)[0].y) == 0).Select(l => (Points(l)[1].x, Points(l)[2].x)).ToList();
+        Assert.Equal(new[] { 2, 1, 2 }, spans.Distinct().OrderBy(s => s.Item1).Select(s => spans.Count(t => t == s)));
+    }
+
+    [Fact]
+    public void TiesAndSlursEndOnTheirOwnNotes()
+    {
+        // Measure 1's tied G4s made the seconds G4 A4, each tied; measure 2's slur E5-B4 made E5-Bb4 around a slur D5-B4.
+        string a4 = "<note><chord/><pitch><step>A</step><octave>4</octave></pitch><duration>8</duration><tie type=\"{0}\"/><type>half</type><stem>up</stem><staff>1</staff></note>";
+        string tieStop = "<tie type=\"stop\"/><type>quarter</type><stem>up</stem><staff>1</staff><notations><tied type=\"stop\"/></notations></note>";
+        string slur = "<notations><slur number=\"{0}\" type=\"{1}\" orientation=\"over\"/></notations>";
+        Viewer(Edited("ties", xml => xml.Replace("<text>py</text></lyric></note>", "<text>py</text></lyric></note>" + string.Format(a4, "start"))
+            .Replace(tieStop, tieStop + string.Format(a4, "stop").Replace("8", "4").Replace("half", "quarter"))
+            .Replace("<step>D</step><octave>5</octave></pitch><duration>2</duration><type>eighth</type><stem>down</stem><staff>1</staff><beam number=\"1\">end</beam>",
+                "<step>D</step><octave>5</octave></pitch><duration>2</duration><type>eighth</type><stem>down</stem><staff>1</staff><beam number=\"1\">end</beam>" + string.Format(slur, 2, "start"))
+            .Replace(string.Format(slur, 1, "stop"), string.Format(slur, 2, "stop"))
+            .Replace("<accidental>flat</accidental><stem>down</stem><staff>1</staff>", "<accidental>flat</accidental><stem>down</stem><staff>1</staff>" + string.Format(slur, 1, "stop"))))
+            .Draw(new Vector2(100, Top));
+        List<List<Vector2>> curves = Lines("tie").Select(Points).ToList();
+        List<float> tieSpans = curves.Where(c => SystemOf(c[0].y) == 0).Select(c => c.Last().x - c[0].x).ToList();
+        Assert.Equal(2, tieSpans.Count);
+        Assert.Equal(tieSpans[0], tieSpans[1]);
+        float bFlat = Notes().Single(n => n.flat.activeSelf).transform.localPosition.x;
+        Assert.Equal(1, curves.Count(c => SystemOf(c[0].y) == 1 && c.Last().x == bFlat + 2));
+    }
+
+    [Theory]
+    [InlineData(3, "升记号", 0f, 0, -3, 1)]
+    [InlineData(-2, "降记号", -15 - 2 * Line, 0, 3)]
+    public void KeySignatureDrawsEachSharpOrFlatOnItsLineInBothStaves(int fifths, string sprite, float first, params int[] halfLines)
+    {
+        Viewer(Edited("key" + fifths, xml => xml.Replace("<fifths>1</fifths>", "<fifths>" + fifths + "</fifths>"))).Draw(new Vector2(100, Top));
+        List<float> treble = halfLines.Select(h => Top + first + h * Line / 2).ToList();
+        List<Image> key = Images(sprite).Take(2 * halfLines.Length).ToList();
+        Assert.Equal(treble.Concat(treble.Select(y => y - 160 - 5 * Line)), key.Select(i => i.transform.localPosition.y));
+        Assert.Equal(Enumerable.Range(0, halfLines.Length).Select(k => key[0].transform.localPosition.x + 15 * k), key.Take(halfLines.Length).Select(i => i.transform.localPosition.x));
+        Assert.Equal(5 * 2 * halfLines.Length, Images(sprite).Count);
+    }
+
+    [Fact]
     public void ShowNoteStepShowsAndHidesTheStepOfEachNote()
     {
         DrawScrore viewer = Viewer();
@@ -282,6 +329,26 @@ public class DrawingFixTests : SceneTest
         List<float> ledgers = Lines("AddLine").Select(l => Points(l)[0].y).ToList();
         Assert.Equal(new[] { Top - 5 * Line, bassTop + Line }, ledgers.Where(y => SystemOf(y) == 0).OrderByDescending(y => y));
         Assert.Empty(ledgers.Intersect(Lines("stave").Select(l => Points(l)[0].y)));
+    }
+
+    // The example's score with 2 measures a system, edited, drawn.
+    static void DrawTwoMeasuresASystem(string name, Func<string, string> edit)
+    {
+        DrawScrore viewer = Viewer(Edited(name, edit));
+        viewer.SetMeasuresPerSystem(2);
+        viewer.Draw(new Vector2(100, Top));
+    }
+
+    [Fact]
+    public void OctaveShiftLineSpansEachMeasureOfItsSystem()
+    {
+        string shift = "<direction placement=\"above\"><direction-type><octave-shift type=\"down\" size=\"8\"/></direction-type><staff>1</staff></direction>";
+        DrawTwoMeasuresASystem("octave3", xml => xml);
+        float one = Points(Lines("octave shift").Single()).Max(p => p.x) - Points(Lines("octave shift").Single()).Min(p => p.x);
+        DrawTwoMeasuresASystem("octave23", xml => xml.Replace(shift, "").Replace("<measure number=\"2\" width=\"400\">", "<measure number=\"2\" width=\"400\">" + shift));
+        List<float> two = Lines("octave shift").Select(l => Points(l).Max(p => p.x) - Points(l).Min(p => p.x)).ToList();
+        Assert.Equal(2, two.Count);
+        Assert.InRange(two[1] - one, (2048 - 415) / 6f, 2048);
     }
 
     [Fact]

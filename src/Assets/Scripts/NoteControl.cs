@@ -27,7 +27,7 @@ public class NoteControl : MonoBehaviour
     {
         if (imageMode == true)
         {
-            Image[] l_components = gameObject.GetComponentsInChildren<Image>();
+            Image[] l_components = gameObject.GetComponentsInChildren<Image>(true);
             Image image;
             if (note.isRest)
             {

@@ -121,6 +121,7 @@ namespace MusicXml {
 							
 						} else if (child.Name == DTD.Note.ELE_NOTATIONS_SLUR) {
 							hasSlur = true;
+							slurNumber = (string)child.Attribute(DTD.Note.ATTR_NUMBER);
 							if (child.Attribute(DTD.Note.ATTR_TYPE).Value == "start")
 								slurState = SLUR_STATE.START;
 							else if (child.Attribute(DTD.Note.ATTR_TYPE).Value == "stop")
@@ -176,6 +177,7 @@ namespace MusicXml {
 
 		public List<string> tieTypeList;
 		public SLUR_STATE slurState = SLUR_STATE.START;
+		public string slurNumber;
 		public SLUR_POSITION slurPosition = SLUR_POSITION.DOWN;
 		public List<string> beamTypeList;
 		public List<int> beamNumberList;
