@@ -274,12 +274,13 @@ public class DrawingFixTests : SceneTest
         string a4 = "<note><chord/><pitch><step>A</step><octave>4</octave></pitch><duration>8</duration><tie type=\"{0}\"/><type>half</type><stem>up</stem><staff>1</staff></note>";
         string tieStop = "<tie type=\"stop\"/><type>quarter</type><stem>up</stem><staff>1</staff><notations><tied type=\"stop\"/></notations></note>";
         string slur = "<notations><slur number=\"{0}\" type=\"{1}\" orientation=\"over\"/></notations>";
+        string d5 = "<step>D</step><octave>5</octave></pitch><duration>2</duration><type>eighth</type><stem>down</stem><staff>1</staff><beam number=\"1\">end</beam>";
+        string bFlat4 = "<accidental>flat</accidental><stem>down</stem><staff>1</staff>";
         Viewer(Edited("ties", xml => xml.Replace("<text>py</text></lyric></note>", "<text>py</text></lyric></note>" + string.Format(a4, "start"))
             .Replace(tieStop, tieStop + string.Format(a4, "stop").Replace("8", "4").Replace("half", "quarter"))
-            .Replace("<step>D</step><octave>5</octave></pitch><duration>2</duration><type>eighth</type><stem>down</stem><staff>1</staff><beam number=\"1\">end</beam>",
-                "<step>D</step><octave>5</octave></pitch><duration>2</duration><type>eighth</type><stem>down</stem><staff>1</staff><beam number=\"1\">end</beam>" + string.Format(slur, 2, "start"))
+            .Replace(d5, d5 + string.Format(slur, 2, "start"))
             .Replace(string.Format(slur, 1, "stop"), string.Format(slur, 2, "stop"))
-            .Replace("<accidental>flat</accidental><stem>down</stem><staff>1</staff>", "<accidental>flat</accidental><stem>down</stem><staff>1</staff>" + string.Format(slur, 1, "stop"))))
+            .Replace(bFlat4, bFlat4 + string.Format(slur, 1, "stop"))))
             .Draw(new Vector2(100, Top));
         List<List<Vector2>> curves = Lines("tie").Select(Points).ToList();
         List<float> tieSpans = curves.Where(c => SystemOf(c[0].y) == 0).Select(c => c.Last().x - c[0].x).ToList();
@@ -331,24 +332,21 @@ public class DrawingFixTests : SceneTest
         Assert.Empty(ledgers.Intersect(Lines("stave").Select(l => Points(l)[0].y)));
     }
 
-    // The example's score with 2 measures a system, edited, drawn.
-    static void DrawTwoMeasuresASystem(string name, Func<string, string> edit)
-    {
-        DrawScrore viewer = Viewer(Edited(name, edit));
-        viewer.SetMeasuresPerSystem(2);
-        viewer.Draw(new Vector2(100, Top));
-    }
-
     [Fact]
     public void OctaveShiftLineSpansEachMeasureOfItsSystem()
     {
         string shift = "<direction placement=\"above\"><direction-type><octave-shift type=\"down\" size=\"8\"/></direction-type><staff>1</staff></direction>";
-        DrawTwoMeasuresASystem("octave3", xml => xml);
-        float one = Points(Lines("octave shift").Single()).Max(p => p.x) - Points(Lines("octave shift").Single()).Min(p => p.x);
-        DrawTwoMeasuresASystem("octave23", xml => xml.Replace(shift, "").Replace("<measure number=\"2\" width=\"400\">", "<measure number=\"2\" width=\"400\">" + shift));
-        List<float> two = Lines("octave shift").Select(l => Points(l).Max(p => p.x) - Points(l).Min(p => p.x)).ToList();
-        Assert.Equal(2, two.Count);
-        Assert.InRange(two[1] - one, (2048 - 415) / 6f, 2048);
+        string measure2 = "<measure number=\"2\" width=\"400\">";
+        // The example's 8vb over measure 3, then over measures 2 and 3, at 2 measures a system.
+        foreach (string path in new[] { ScorePath, Edited("octave23", xml => xml.Replace(shift, "").Replace(measure2, measure2 + shift)) })
+        {
+            DrawScrore viewer = Viewer(path);
+            viewer.SetMeasuresPerSystem(2);
+            viewer.Draw(new Vector2(100, Top));
+        }
+        List<float> spans = Lines("octave shift").Select(l => Points(l).Max(p => p.x) - Points(l).Min(p => p.x)).ToList();
+        Assert.Equal(2, spans.Count);
+        Assert.InRange(spans[1] - spans[0], (2048 - 415) / 6f, 2048);
     }
 
     [Fact]
