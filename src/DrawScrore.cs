@@ -447,7 +447,7 @@ namespace ScoreDrawing
                     }
                 }
             }
-            PorcSlurList(info);
+            ProcSlurList(info);
 
             height = info._staveCnt * info._lineInterval * 4 + (info._staveCnt - 1) * info._staveInterval + info.systemInterval; //行间距
 
@@ -584,7 +584,7 @@ namespace ScoreDrawing
         }
 
         //Code Description: Add slur to note or notes
-        private void PorcSlurList(StaveDrawInfo info)
+        private void ProcSlurList(StaveDrawInfo info)
         {
             foreach (List<Note> slur in slurList)
             {
@@ -929,28 +929,28 @@ namespace ScoreDrawing
                         NoteControl noteControl1 = beam.noteList[0].drawObj.GetComponent<NoteControl>();
                         int firstindex = 0;
                         int secondindex = 1;
-                        int equal;
+                        int stemSign;
                         if (beam.noteList[0].stem.GetDirection() == STEM_DIRECTION.UP)
                         {
-                            equal = 1;
+                            stemSign = 1;
                         }
                         else
                         {
-                            equal = -1;
+                            stemSign = -1;
                         }
-                        if (beam.noteList[1].drawObj.transform.localPosition.y * equal > beam.noteList[0].drawObj.transform.localPosition.y * equal)
+                        if (beam.noteList[1].drawObj.transform.localPosition.y * stemSign > beam.noteList[0].drawObj.transform.localPosition.y * stemSign)
                         {
                             secondindex = 0;
                             firstindex = 1;
                         }
                         for (int j = 2; j < all; j++)
                         {
-                            if (beam.noteList[j].drawObj.transform.localPosition.y * equal > beam.noteList[firstindex].drawObj.transform.localPosition.y * equal)
+                            if (beam.noteList[j].drawObj.transform.localPosition.y * stemSign > beam.noteList[firstindex].drawObj.transform.localPosition.y * stemSign)
                             {
                                 secondindex = firstindex;
                                 firstindex = j;
                             }
-                            else if (beam.noteList[j].drawObj.transform.localPosition.y * equal > beam.noteList[secondindex].drawObj.transform.localPosition.y * equal)
+                            else if (beam.noteList[j].drawObj.transform.localPosition.y * stemSign > beam.noteList[secondindex].drawObj.transform.localPosition.y * stemSign)
                             {
                                 secondindex = j;
                             }
@@ -1133,13 +1133,13 @@ namespace ScoreDrawing
 
 
             NoteControl noteControl = noteIns.GetComponent<NoteControl>();
-            bool restYPosFlag = false;
+            bool hideRest = false;
             if (note.isRest)
             {
                 if (!note.needPrintObject)
-                    restYPosFlag = true;
+                    hideRest = true;
             }
-            noteControl.SetNoteAppearance(note, fifth, restYPosFlag, false, false, noStave);
+            noteControl.SetNoteAppearance(note, fifth, hideRest, false, false, noStave);
 
             RectTransform noteTransRect = noteIns.GetComponent<RectTransform>();
             noteTransRect.pivot = new Vector2(0.5f, 0.5f);
@@ -1351,11 +1351,11 @@ namespace ScoreDrawing
 
                             txtDir.transform.SetParent(GameObject.Find("scrollContent").transform);
                             txtDir.tag = "DirectionTextTag";
-                            RectTransform dinTextTrans = txtDir.GetComponent<RectTransform>();
-                            dinTextTrans.anchorMin = new Vector2(0, 1f);
-                            dinTextTrans.anchorMax = new Vector2(0, 1f);
-                            dinTextTrans.pivot = new Vector2(0, 1f);
-                            dinTextTrans.localScale = new Vector3(1f, 1f, 1f);
+                            RectTransform dirTextTrans = txtDir.GetComponent<RectTransform>();
+                            dirTextTrans.anchorMin = new Vector2(0, 1f);
+                            dirTextTrans.anchorMax = new Vector2(0, 1f);
+                            dirTextTrans.pivot = new Vector2(0, 1f);
+                            dirTextTrans.localScale = new Vector3(1f, 1f, 1f);
                             txtDir.transform.localPosition = new Vector3(xPos_DirTxt, yPos_DirTxt + dirTextHeight, 1f);
                             dirTextHeight += 1.2f * info._lineInterval;
                         }
@@ -1499,19 +1499,19 @@ namespace ScoreDrawing
         //Code Description: 绘制前置定界符对应的五线谱
         void DrawBarLine(StaveDrawInfo info, int systemID)
         {
-            float bLineLength = 0;
+            float notesInSystem = 0;
             float xPos = info.startPos.x + _headLength;
 
             Debug.Log("DrawBarLine Start---systemid["+systemID+"]------>>>");
             for (int i = 0; i < systemMeasuresList[systemID]; i++)
             {
-                bLineLength += measureNotes[currentMeasure + i];
+                notesInSystem += measureNotes[currentMeasure + i];
             }
 
             if(!isSingleLineMode)
-                noteLengthInSystem = lengthForMeasures / (bLineLength + systemMeasuresList[systemID]);
+                noteLengthInSystem = lengthForMeasures / (notesInSystem + systemMeasuresList[systemID]);
             else
-                noteLengthInSystem = lengthForMeasures / bLineLength;
+                noteLengthInSystem = lengthForMeasures / notesInSystem;
 
             Measure tempMeasure = measuresListInSystem[systemID][0];
             if(tempMeasure == null)
@@ -1553,32 +1553,32 @@ namespace ScoreDrawing
                 tempMeasure = measuresListInSystem[systemID][i];
 
                 string barStyle = tempMeasure.barlineInfo.barStyle;
-                Vector3 lineScaleMeasure = new Vector3(xPos, info.startPos.y, info.startPos.z);//开始绘制小节线
+                Vector3 barLinePos = new Vector3(xPos, info.startPos.y, info.startPos.z);//开始绘制小节线
                 if (barStyle.Equals(BarLineType.Light_heavy))
                 {
 
                     string repeatStr = tempMeasure.barlineInfo.repeatString;
                     if (repeatStr.Equals("backward"))
                     {
-                        BarLine BarLine = new BarLine(BarLineDrawType.RepeatEnd, lineScaleMeasure, info, _canvas);
+                        BarLine BarLine = new BarLine(BarLineDrawType.RepeatEnd, barLinePos, info, _canvas);
                         Debug.Log("Light-Heavy Barline RepeatEnd.***** repeat string :" + repeatStr);
                     }
                     else if(repeatStr.Equals(""))
                     {
-                        BarLine BarLine = new BarLine(BarLineDrawType.End, lineScaleMeasure, info, _canvas);
+                        BarLine BarLine = new BarLine(BarLineDrawType.End, barLinePos, info, _canvas);
                         Debug.Log("Light-Heavy Barline End.***** repeat string :" + repeatStr);
                     }
                 }
                 else if (barStyle.Equals(BarLineType.Light_light))
                 {
-                    BarLine BarLine = new BarLine(BarLineDrawType.Segment, lineScaleMeasure, info, _canvas);
+                    BarLine BarLine = new BarLine(BarLineDrawType.Segment, barLinePos, info, _canvas);
                     Debug.Log("Light-Light Barline Segment.");
                 }
                 else
                 {
                     if (!noStave)
                     {
-                        BarLine BarLine = new BarLine(BarLineDrawType.Normal, lineScaleMeasure, info, _canvas);
+                        BarLine BarLine = new BarLine(BarLineDrawType.Normal, barLinePos, info, _canvas);
                     }
                 }
 
@@ -1595,14 +1595,14 @@ namespace ScoreDrawing
                             txtDir.color = Color.black;
 
                             txtDir.transform.SetParent(GameObject.Find("scrollContent").transform);
-                            RectTransform lyricTrans = txtDir.GetComponent<RectTransform>();
-                            lyricTrans.anchorMin = new Vector2(0, 1f);
-                            lyricTrans.anchorMax = new Vector2(0, 1f);
-                            lyricTrans.pivot = new Vector2(0, 1f);
-                            lyricTrans.localScale = new Vector3(1f, 1f, 1f);
-                            Debug.Log("*** barline pos:" + lineScaleMeasure + "\tWords Len:" + dirInfo.words.Length);
-                            txtDir.transform.localPosition = new Vector3(lineScaleMeasure.x - dirInfo.words.Length * (info._lineInterval + 4) / 2,
-                                                                         lineScaleMeasure.y + info._lineInterval * 3, 1f);
+                            RectTransform dirTextTrans = txtDir.GetComponent<RectTransform>();
+                            dirTextTrans.anchorMin = new Vector2(0, 1f);
+                            dirTextTrans.anchorMax = new Vector2(0, 1f);
+                            dirTextTrans.pivot = new Vector2(0, 1f);
+                            dirTextTrans.localScale = new Vector3(1f, 1f, 1f);
+                            Debug.Log("*** barline pos:" + barLinePos + "\tWords Len:" + dirInfo.words.Length);
+                            txtDir.transform.localPosition = new Vector3(barLinePos.x - dirInfo.words.Length * (info._lineInterval + 4) / 2,
+                                                                         barLinePos.y + info._lineInterval * 3, 1f);
                         }
                     }
                 }
@@ -1619,14 +1619,14 @@ namespace ScoreDrawing
                             txtDir.color = Color.black;
 
                             txtDir.transform.SetParent(GameObject.Find("scrollContent").transform);
-                            RectTransform lyricTrans = txtDir.GetComponent<RectTransform>();
-                            lyricTrans.anchorMin = new Vector2(0, 1f);
-                            lyricTrans.anchorMax = new Vector2(0, 1f);
-                            lyricTrans.pivot = new Vector2(0, 1f);
-                            lyricTrans.localScale = new Vector3(1f, 1f, 1f);
-                            Debug.Log("*** barline pos:" + lineScaleMeasure + "\tWords Len:" + dirInfo.words.Length);
-                            txtDir.transform.localPosition = new Vector3(lineScaleMeasure.x - dirInfo.words.Length * (info._lineInterval + 4) / 2,
-                                                                         lineScaleMeasure.y + info._lineInterval * 3, 1f);
+                            RectTransform dirTextTrans = txtDir.GetComponent<RectTransform>();
+                            dirTextTrans.anchorMin = new Vector2(0, 1f);
+                            dirTextTrans.anchorMax = new Vector2(0, 1f);
+                            dirTextTrans.pivot = new Vector2(0, 1f);
+                            dirTextTrans.localScale = new Vector3(1f, 1f, 1f);
+                            Debug.Log("*** barline pos:" + barLinePos + "\tWords Len:" + dirInfo.words.Length);
+                            txtDir.transform.localPosition = new Vector3(barLinePos.x - dirInfo.words.Length * (info._lineInterval + 4) / 2,
+                                                                         barLinePos.y + info._lineInterval * 3, 1f);
                         }
                     }
                 }
@@ -1778,8 +1778,8 @@ namespace ScoreDrawing
             measureNotes = new float[totalMeasures];
             for (int i = 0; i < totalMeasures; i++)
             {
-                float value1 = 0;
-                float value2 = 0;
+                float staff1Notes = 0;
+                float staff2Notes = 0;
 
                 foreach (Note note in _measureList[i].GetNoteList())
                 {
@@ -1787,12 +1787,12 @@ namespace ScoreDrawing
                         continue;
                     if (note.staff == "1")
                     {
-                        value1 += _getNoteScale(note);
+                        staff1Notes += _getNoteScale(note);
                     }
                     else if (note.staff == "2")
-                        value2 += _getNoteScale(note);
+                        staff2Notes += _getNoteScale(note);
                 }
-                measureNotes[i] = Mathf.Max(value1, value2);
+                measureNotes[i] = Mathf.Max(staff1Notes, staff2Notes);
             }
         }
 

@@ -87,52 +87,52 @@ namespace ScoreDrawing
 			LineUtils.Line (_canvas, "Normal Barline", list, Color.black, 3);
 
 
-			Image _line = GameObject.Instantiate (GameObject.Find ("ImagePrefab").GetComponent ("Image") as Image);
-			_line.sprite = Resources.Load ("Texture/Notes/圆", typeof(Sprite)) as Sprite;
-			_line.transform.SetParent (GameObject.Find ("scrollContent").transform);
-			_line.SetNativeSize ();
-			var rect = _line.GetComponent<RectTransform> ();
+			Image dot = GameObject.Instantiate (GameObject.Find ("ImagePrefab").GetComponent ("Image") as Image);
+			dot.sprite = Resources.Load ("Texture/Notes/圆", typeof(Sprite)) as Sprite;
+			dot.transform.SetParent (GameObject.Find ("scrollContent").transform);
+			dot.SetNativeSize ();
+			var rect = dot.GetComponent<RectTransform> ();
 			rect.anchorMin = new Vector2 (0, 1);
 			rect.anchorMax = new Vector2 (0, 1);
-			_line.transform.localScale = new Vector3 (1, 1, 1);
-			_line.transform.localPosition = new Vector3 (_linePosition.x - 30 * side, _linePosition.y - 1.5f * _info._lineInterval, 0);
-			_line.color = Color.black;
+			dot.transform.localScale = new Vector3 (1, 1, 1);
+			dot.transform.localPosition = new Vector3 (_linePosition.x - 30 * side, _linePosition.y - 1.5f * _info._lineInterval, 0);
+			dot.color = Color.black;
 
 
-			_line = GameObject.Instantiate (GameObject.Find ("ImagePrefab").GetComponent ("Image") as Image);
-			_line.sprite = Resources.Load ("Texture/Notes/圆", typeof(Sprite)) as Sprite;
-			_line.transform.SetParent (GameObject.Find ("scrollContent").transform);
-			_line.SetNativeSize ();
-			rect = _line.GetComponent<RectTransform> ();
+			dot = GameObject.Instantiate (GameObject.Find ("ImagePrefab").GetComponent ("Image") as Image);
+			dot.sprite = Resources.Load ("Texture/Notes/圆", typeof(Sprite)) as Sprite;
+			dot.transform.SetParent (GameObject.Find ("scrollContent").transform);
+			dot.SetNativeSize ();
+			rect = dot.GetComponent<RectTransform> ();
 			rect.anchorMin = new Vector2 (0, 1);
 			rect.anchorMax = new Vector2 (0, 1);
-			_line.transform.localScale = new Vector3 (1, 1, 1);
-			_line.transform.localPosition = new Vector3 (_linePosition.x - 30 * side, _linePosition.y - 2.5f * _info._lineInterval, 0);
-			_line.color = Color.black;
+			dot.transform.localScale = new Vector3 (1, 1, 1);
+			dot.transform.localPosition = new Vector3 (_linePosition.x - 30 * side, _linePosition.y - 2.5f * _info._lineInterval, 0);
+			dot.color = Color.black;
 
 			if(_info._staveCnt >1){
-				_line = GameObject.Instantiate (GameObject.Find ("ImagePrefab").GetComponent ("Image") as Image);
-				_line.sprite = Resources.Load ("Texture/Notes/圆", typeof(Sprite)) as Sprite;
-				_line.transform.SetParent (GameObject.Find ("scrollContent").transform);
-				_line.SetNativeSize ();
-				rect = _line.GetComponent<RectTransform> ();
+				dot = GameObject.Instantiate (GameObject.Find ("ImagePrefab").GetComponent ("Image") as Image);
+				dot.sprite = Resources.Load ("Texture/Notes/圆", typeof(Sprite)) as Sprite;
+				dot.transform.SetParent (GameObject.Find ("scrollContent").transform);
+				dot.SetNativeSize ();
+				rect = dot.GetComponent<RectTransform> ();
 				rect.anchorMin = new Vector2 (0, 1);
 				rect.anchorMax = new Vector2 (0, 1);
-				_line.transform.localScale = new Vector3 (1, 1, 1);
-				_line.transform.localPosition = new Vector3 (_linePosition.x - 30 * side, _linePosition.y - 1.5f * _info._lineInterval -4*_info._lineInterval -_info._staveInterval, 0);
-				_line.color = Color.black;
+				dot.transform.localScale = new Vector3 (1, 1, 1);
+				dot.transform.localPosition = new Vector3 (_linePosition.x - 30 * side, _linePosition.y - 1.5f * _info._lineInterval -4*_info._lineInterval -_info._staveInterval, 0);
+				dot.color = Color.black;
 
 
-				_line = GameObject.Instantiate (GameObject.Find ("ImagePrefab").GetComponent ("Image") as Image);
-				_line.sprite = Resources.Load ("Texture/Notes/圆", typeof(Sprite)) as Sprite;
-				_line.transform.SetParent (GameObject.Find ("scrollContent").transform);
-				_line.SetNativeSize ();
-				rect = _line.GetComponent<RectTransform> ();
+				dot = GameObject.Instantiate (GameObject.Find ("ImagePrefab").GetComponent ("Image") as Image);
+				dot.sprite = Resources.Load ("Texture/Notes/圆", typeof(Sprite)) as Sprite;
+				dot.transform.SetParent (GameObject.Find ("scrollContent").transform);
+				dot.SetNativeSize ();
+				rect = dot.GetComponent<RectTransform> ();
 				rect.anchorMin = new Vector2 (0, 1);
 				rect.anchorMax = new Vector2 (0, 1);
-				_line.transform.localScale = new Vector3 (1, 1, 1);
-				_line.transform.localPosition = new Vector3 (_linePosition.x - 30 * side, _linePosition.y - 2.5f * _info._lineInterval -4*_info._lineInterval -_info._staveInterval, 0);
-				_line.color = Color.black;
+				dot.transform.localScale = new Vector3 (1, 1, 1);
+				dot.transform.localPosition = new Vector3 (_linePosition.x - 30 * side, _linePosition.y - 2.5f * _info._lineInterval -4*_info._lineInterval -_info._staveInterval, 0);
+				dot.color = Color.black;
 			}
 	
 

@@ -400,17 +400,17 @@ namespace MusicXml
                                         dirInfo.type = "words-D.C";
                                     }
                                     //属性可以为空
-                                      XAttribute xAttr = e1.Attribute("relative-x"); 
-                                        if(xAttr == null)
-                                        {    XAttribute yAttr = e1.Attribute("default-x");
-                                            if(yAttr == null)
+                                      XAttribute relativeXAttr = e1.Attribute("relative-x"); 
+                                        if(relativeXAttr == null)
+                                        {    XAttribute defaultXAttr = e1.Attribute("default-x");
+                                            if(defaultXAttr == null)
                                                  dirInfo.defaultX = (float)0;
                                             else
-                                                 dirInfo.defaultX = float.Parse(yAttr.Value, CultureInfo.InvariantCulture);
+                                                 dirInfo.defaultX = float.Parse(defaultXAttr.Value, CultureInfo.InvariantCulture);
                                         }else
-                                                dirInfo.defaultX = float.Parse(xAttr.Value, CultureInfo.InvariantCulture);
-                                     XAttribute wAttr = e1.Attribute("default-y");
-                                        if(wAttr == null)
+                                                dirInfo.defaultX = float.Parse(relativeXAttr.Value, CultureInfo.InvariantCulture);
+                                     XAttribute defaultYAttr = e1.Attribute("default-y");
+                                        if(defaultYAttr == null)
                                             dirInfo.defaultY = (float)0;
                                         else
                                             dirInfo.defaultY = float.Parse(e1.Attribute("default-y").Value, CultureInfo.InvariantCulture);
@@ -471,10 +471,10 @@ namespace MusicXml
                             {
                                 fineMeasure = int.Parse(fine.Value);
                             }
-                            fine = e.Attribute(DTD.Measure.ATTR_DACAPO);
-                            if (fine != null)
+                            XAttribute dacapoAttr = e.Attribute(DTD.Measure.ATTR_DACAPO);
+                            if (dacapoAttr != null)
                             {
-                                if (fine.Value == "yes")
+                                if (dacapoAttr.Value == "yes")
                                     dacapo = true;
                             }
 

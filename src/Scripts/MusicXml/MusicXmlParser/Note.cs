@@ -47,7 +47,7 @@ namespace MusicXml {
 			_ParseNote();
 		}
 
-		public Note(string noteType, int measureNumber, int divisions, int beat, int staveCnt, int type = -1, Note prev = null) {
+		public Note(string noteType, int measureNumber, int divisions, int beat, int staffNumber, int type = -1, Note prev = null) {
 			prevNote = prev;
 			
 			beamNumberList = new List<int>();
@@ -62,7 +62,7 @@ namespace MusicXml {
 				divisions *= 2;
 			} 
 			duration = divisions.ToString();
-			staff = staveCnt.ToString();
+			staff = staffNumber.ToString();
 			this.type = noteType;
 			this.measureNumber = measureNumber;
 		}

@@ -8,10 +8,10 @@ namespace MusicXml
         private STEM_POSITION _position = STEM_POSITION.RIGHT;
         private int _length = 3;
 
-        public Stem(STEM_DIRECTION direction = STEM_DIRECTION.NONE, STEM_POSITION positon = STEM_POSITION.LEFT, int length = 3)
+        public Stem(STEM_DIRECTION direction = STEM_DIRECTION.NONE, STEM_POSITION position = STEM_POSITION.LEFT, int length = 3)
         {
             _direction = direction;
-            _position = positon;
+            _position = position;
             _length = length;
         }
 
