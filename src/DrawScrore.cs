@@ -79,8 +79,6 @@ namespace ScoreDrawing
             List<Measure> measureList = null, 
             bool noStave = false)
         {
-            Resolution[] resolutions = Screen.resolutions;
-
             Debug.Log("current Resolution: " + Screen.currentResolution);
             if(Screen.currentResolution.width == 1920)
             {
@@ -258,11 +256,6 @@ namespace ScoreDrawing
             if(isSingleLineMode)
             {
                 info.systemLength = info.systemLength * (_measureList.Count * 1f / _score.GetFirstMeasureBeats());
-                float sumNote = 0f;
-                for (int i = 0; i < systemMeasuresList[systemID]; i++)
-                {
-                    sumNote += measureNotes[i];
-                }
             } 
 
             Debug.Log("info.systemlenngth： " + info.systemLength);
@@ -465,8 +458,7 @@ namespace ScoreDrawing
         {
             foreach (octaveShiftNode ocNode in ocList)
             {
-                octaveShiftNode tempNode = ocNode;
-                float ocLength = lengthForMeasures / _measureList.Count * (tempNode.endMeasureId - tempNode.startMeasureId + 1);
+                float ocLength = lengthForMeasures / _measureList.Count * (ocNode.endMeasureId - ocNode.startMeasureId + 1);
                 List<Vector3> linePoints = new List<Vector3>();
                 float start_x = -1300;
                 if(isWideScreen)
@@ -474,7 +466,7 @@ namespace ScoreDrawing
                     start_x -= 250;
                 }
                 float y_pos;
-                if (tempNode.ocValue > 0)
+                if (ocNode.ocValue > 0)
                 {
                     y_pos = -1550;
                 }
@@ -482,23 +474,23 @@ namespace ScoreDrawing
                 { 
                     y_pos = -500;
                 }
-                linePoints.Add(new Vector3(start_x, y_pos, tempNode.startPosition.z));
+                linePoints.Add(new Vector3(start_x, y_pos, ocNode.startPosition.z));
                 int num_step = (int)((ocLength+150)/15);
                 int i;
                 for (i = 0; i < num_step; i++)
                 {
                     start_x += 15;
-                    linePoints.Add(new Vector3(start_x,y_pos,tempNode.startPosition.z));
+                    linePoints.Add(new Vector3(start_x,y_pos,ocNode.startPosition.z));
                     start_x += 15;
-                    linePoints.Add(new Vector3(start_x,y_pos,tempNode.startPosition.z));
+                    linePoints.Add(new Vector3(start_x,y_pos,ocNode.startPosition.z));
                 }
-                if (tempNode.ocValue > 0)
+                if (ocNode.ocValue > 0)
                 {
-                    linePoints.Add(new Vector3(start_x, y_pos+100, tempNode.startPosition.z));
+                    linePoints.Add(new Vector3(start_x, y_pos+100, ocNode.startPosition.z));
                 }
                 else
                 {
-                    linePoints.Add(new Vector3(start_x, y_pos-100, tempNode.startPosition.z));
+                    linePoints.Add(new Vector3(start_x, y_pos-100, ocNode.startPosition.z));
                 }
                 VectorLine v_Line = new VectorLine("octave shift", linePoints, 3f, LineType.Discrete);
                 v_Line.color = Color.black;
@@ -511,7 +503,7 @@ namespace ScoreDrawing
                 lineTrans.pivot = new Vector2(0, 0);
                 
                 //set the relative position of the octavef line
-                v_Line.rectTransform.localPosition = new Vector3(tempNode.startPosition.x - 80, tempNode.startPosition.y, tempNode.startPosition.z);
+                v_Line.rectTransform.localPosition = new Vector3(ocNode.startPosition.x - 80, ocNode.startPosition.y, ocNode.startPosition.z);
 
                 if(isWideScreen)
                 {
@@ -520,7 +512,7 @@ namespace ScoreDrawing
                 v_Line.Draw();
 
                 //draw the start sign --- 8 va
-                if (tempNode.ocValue > 0)
+                if (ocNode.ocValue > 0)
                 {
                     Text txtOc = Object.Instantiate((Text)GameObject.Find("TextPrefab").GetComponent("Text"));
                     txtOc.tag = "octave shift";
@@ -534,7 +526,7 @@ namespace ScoreDrawing
                     txtOcTrans.anchorMin = new Vector2(0, 1f);
                     txtOcTrans.anchorMax = new Vector2(0, 1f);
                     txtOcTrans.localScale = new Vector3(1f, 1f, 1f);
-                    txtOc.transform.localPosition = new Vector2(tempNode.startPosition.x - 70, -640);
+                    txtOc.transform.localPosition = new Vector2(ocNode.startPosition.x - 70, -640);
                     
                     Text txtVa = Object.Instantiate((Text)GameObject.Find("TextPrefab").GetComponent("Text"));
                     txtVa.tag = "octave shift";
@@ -548,7 +540,7 @@ namespace ScoreDrawing
                     txtVaTrans.anchorMin = new Vector2(0, 1f);
                     txtVaTrans.anchorMax = new Vector2(0, 1f);
                     txtVaTrans.localScale = new Vector3(1f, 1f, 1f);
-                    txtVa.transform.localPosition = new Vector2(tempNode.startPosition.x - 18, -630);
+                    txtVa.transform.localPosition = new Vector2(ocNode.startPosition.x - 18, -630);
                 }
                 else
                 {
@@ -564,7 +556,7 @@ namespace ScoreDrawing
                     txtOcTrans.anchorMin = new Vector2(0, 1f);
                     txtOcTrans.anchorMax = new Vector2(0, 1f);
                     txtOcTrans.localScale = new Vector3(1f, 1f, 1f);
-                    txtOc.transform.localPosition = new Vector2(tempNode.startPosition.x - 70, 170);
+                    txtOc.transform.localPosition = new Vector2(ocNode.startPosition.x - 70, 170);
                     
                     Text txtVa = Object.Instantiate((Text)GameObject.Find("TextPrefab").GetComponent("Text"));
                     txtVa.tag = "octave shift";
@@ -578,7 +570,7 @@ namespace ScoreDrawing
                     txtVaTrans.anchorMin = new Vector2(0, 1f);
                     txtVaTrans.anchorMax = new Vector2(0, 1f);
                     txtVaTrans.localScale = new Vector3(1f, 1f, 1f);
-                    txtVa.transform.localPosition = new Vector2(tempNode.startPosition.x - 18, 150);
+                    txtVa.transform.localPosition = new Vector2(ocNode.startPosition.x - 18, 150);
                 }
             }
         }
@@ -1057,14 +1049,13 @@ namespace ScoreDrawing
                     else
                     {
                         beamPoints.Clear();
-                        int all_2 = beam.noteList.Count;
-                        if (all_2 == 1)
+                        if (all == 1)
                         {
 
                         }
                         else
                         {
-                            for (int i = 0; i < all_2; i++)
+                            for (int i = 0; i < all; i++)
                             {
                                 if (beam.noteList[i].beamTypeList[number].Equals("begin"))
                                 {
@@ -1121,14 +1112,12 @@ namespace ScoreDrawing
 
             float offset = 0;
 
-            Quaternion quaternion = Quaternion.identity;
-
             GameObject noteIns;
 
             int measureIdx = note.measureNumber - _measureList[0].MeasureNumber;
             Measure parentMeasure = _measureList[measureIdx];
 
-            noteIns = Object.Instantiate(_notePrefabs[3], position, quaternion);
+            noteIns = Object.Instantiate(_notePrefabs[3], position, Quaternion.identity);
             noteIns.transform.SetParent(GameObject.Find("scrollContent").transform);
 
 
@@ -1147,7 +1136,6 @@ namespace ScoreDrawing
             noteTransRect.anchorMax = new Vector2(0, 1f);
 
 
-            offset = 0f;
 
             if (note.isRest && note.type.Equals("whole"))
             {
@@ -1527,11 +1515,11 @@ namespace ScoreDrawing
                 if (tempMeasure.barlineInfo.repeatString.Equals("forward"))
                 {
                     Debug.Log("barLine: Repeat Forward >>>>>>>>>");
-                    BarLine BarLine = new BarLine(BarLineDrawType.RepeatStart, new Vector3(info.startPos.x, info.startPos.y, info.startPos.z), info, _canvas);
+                    new BarLine(BarLineDrawType.RepeatStart, info.startPos, info, _canvas);
                 }
                 else
                 {
-                    BarLine BarLine = new BarLine(BarLineDrawType.Normal, new Vector3(info.startPos.x, info.startPos.y, info.startPos.z), info, _canvas);
+                    new BarLine(BarLineDrawType.Normal, info.startPos, info, _canvas);
                 }
             }
 
@@ -1560,25 +1548,25 @@ namespace ScoreDrawing
                     string repeatStr = tempMeasure.barlineInfo.repeatString;
                     if (repeatStr.Equals("backward"))
                     {
-                        BarLine BarLine = new BarLine(BarLineDrawType.RepeatEnd, barLinePos, info, _canvas);
+                        new BarLine(BarLineDrawType.RepeatEnd, barLinePos, info, _canvas);
                         Debug.Log("Light-Heavy Barline RepeatEnd.***** repeat string :" + repeatStr);
                     }
                     else if(repeatStr.Equals(""))
                     {
-                        BarLine BarLine = new BarLine(BarLineDrawType.End, barLinePos, info, _canvas);
+                        new BarLine(BarLineDrawType.End, barLinePos, info, _canvas);
                         Debug.Log("Light-Heavy Barline End.***** repeat string :" + repeatStr);
                     }
                 }
                 else if (barStyle.Equals(BarLineType.Light_light))
                 {
-                    BarLine BarLine = new BarLine(BarLineDrawType.Segment, barLinePos, info, _canvas);
+                    new BarLine(BarLineDrawType.Segment, barLinePos, info, _canvas);
                     Debug.Log("Light-Light Barline Segment.");
                 }
                 else
                 {
                     if (!noStave)
                     {
-                        BarLine BarLine = new BarLine(BarLineDrawType.Normal, barLinePos, info, _canvas);
+                        new BarLine(BarLineDrawType.Normal, barLinePos, info, _canvas);
                     }
                 }
 
@@ -1799,7 +1787,6 @@ namespace ScoreDrawing
         //Code Description: 计算下一行的小节数
         int CalMeasuresNextSystem(int startMeasure)
         {
-            int measuresNum = 0;
             float totalNotes = 0; //totalNotes 是每个小节最大Note数目的累加，得到改行总共的音符数
             int maximum = 18;
             int minimum = 8;
@@ -1847,7 +1834,6 @@ namespace ScoreDrawing
                     break;
                 }
                 totalNotes += measureNotes[measure];
-                measuresNum++;
                 if (totalNotes < minimum)
                 {
                     if (measure + 1 == startMeasure + addMeasure)
@@ -1860,7 +1846,6 @@ namespace ScoreDrawing
                     if (measure + 1 <= startMeasure + addMeasure)
                     {
                         addMeasure -= 1;
-                        measuresNum--;
                     }
                 }
             }
@@ -1963,8 +1948,7 @@ namespace ScoreDrawing
         float _getNoteScale(Note note)
         {
             int realDiv = _GetRealDivisions();
-            float scale = float.Parse(note.duration) / realDiv;
-            return scale;
+            return float.Parse(note.duration) / realDiv;
         }
 
         //Code Description：根据音符位置获取其Y坐标，准确应该是音符对应符头位置对应的设备上的Y位置
@@ -2009,7 +1993,7 @@ namespace ScoreDrawing
                     noteYpos -= info._staveInterval + 4 * info._lineInterval;
                 }
 
-                return noteYpos -= info._lineInterval * 2;
+                return noteYpos - info._lineInterval * 2;
             }
             else
             {
@@ -2133,8 +2117,7 @@ namespace ScoreDrawing
 
         public float ScrollSpeed()
         {
-            float scrollSpeed = noteLengthInSystem / (60f / _score.GetBeatsPerMinute());
-            return scrollSpeed;
+            return noteLengthInSystem / (60f / _score.GetBeatsPerMinute());
         }
     }
 }

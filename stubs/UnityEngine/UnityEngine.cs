@@ -83,7 +83,6 @@ namespace UnityEngine
     public static class Screen
     {
         public static Resolution currentResolution { get { return new Resolution { width = 1280, height = 800 }; } }
-        public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
     }
 
     public class Object

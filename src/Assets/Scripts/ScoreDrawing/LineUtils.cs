@@ -82,7 +82,7 @@ namespace ScoreDrawing
             int pointCnt = 50; //设置画连线的精度为50个折点 (计算 t 变化时的间隔)
             VectorLine line = new VectorLine(name, new List<Vector2>(pointCnt + 1), 2.0f, LineType.Continuous);
             line.color = color;
-            line.MakeCurve(curvePoints[0], curvePoints[1], curvePoints[2], curvePoints[3], 50);
+            line.MakeCurve(curvePoints[0], curvePoints[1], curvePoints[2], curvePoints[3], pointCnt);
             line.SetCanvas(canvas);
             List<float> widthList = new List<float>();
             for (int i = 0; i < pointCnt; ++i)
@@ -100,8 +100,7 @@ namespace ScoreDrawing
             RectTransform rect = line.rectTransform;
             rect.anchorMin = new Vector2(0.0f, 1.0f); rect.anchorMax = new Vector2(0.0f, 1.0f);   // 锚点 -> 左上
             rect.pivot = new Vector2(0.5f, 0.5f);                                                       // 设置控件坐标轴原点为中心
-            Vector3 dis = new Vector3(0, 0, curvePoints[0].z);
-            line.rectTransform.localPosition = dis;
+            line.rectTransform.localPosition = new Vector3(0, 0, curvePoints[0].z);
             line.rectTransform.localScale = new Vector3(1, 1, 1);
         }
 

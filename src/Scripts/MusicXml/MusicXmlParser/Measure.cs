@@ -404,16 +404,16 @@ namespace MusicXml
                                         if(relativeXAttr == null)
                                         {    XAttribute defaultXAttr = e1.Attribute("default-x");
                                             if(defaultXAttr == null)
-                                                 dirInfo.defaultX = (float)0;
+                                                 dirInfo.defaultX = 0;
                                             else
                                                  dirInfo.defaultX = float.Parse(defaultXAttr.Value, CultureInfo.InvariantCulture);
                                         }else
                                                 dirInfo.defaultX = float.Parse(relativeXAttr.Value, CultureInfo.InvariantCulture);
                                      XAttribute defaultYAttr = e1.Attribute("default-y");
                                         if(defaultYAttr == null)
-                                            dirInfo.defaultY = (float)0;
+                                            dirInfo.defaultY = 0;
                                         else
-                                            dirInfo.defaultY = float.Parse(e1.Attribute("default-y").Value, CultureInfo.InvariantCulture);
+                                            dirInfo.defaultY = float.Parse(defaultYAttr.Value, CultureInfo.InvariantCulture);
                                 
                                 }
                                 else if (e1.Name == DTD.Measure.ELE_DIRECTION_DIRECTION_TYPE_DYNAMICS)

@@ -59,8 +59,7 @@ namespace MusicXml {
 					XmlNodeList it = xml.ChildNodes;
 					foreach(XmlNode item in it) {
 						if (item.Name == "part") {
-							Part a = new Part (item.OuterXml);
-							AddPart (a);
+							AddPart (new Part (item.OuterXml));
 						}
 						if(item.Name == DTD.Score.ELE_MOVEMENTTITLE) {
 							_title = item.InnerText;
@@ -161,8 +160,7 @@ namespace MusicXml {
 		} 
 
 		public int GetFirstMeasureNumber() {
-			int staff = _partList [0].GetMeasureList () [0].MeasureNumber;
-			return staff;
+			return _partList [0].GetMeasureList () [0].MeasureNumber;
 		}
 
 		public int GetFirstMeasureBeats() {
