@@ -212,7 +212,7 @@ public class DrawingTests : SceneTest
     }
 }
 
-public class DrawingFixTests : SceneTest
+public class DrawingRuleTests : SceneTest
 {
     [Fact]
     public void ForwardRepeatAtASystemsStartMirrorsTheRepeatEnd()

@@ -322,7 +322,6 @@ namespace MusicXml
 
             foreach (XElement element in _content.Elements())
             {
-                //phase 1 : parse <measure>
                 if (element.Name == DTD.Measure.ELE_NOTE)
                 {
                     Note note;
