@@ -133,7 +133,7 @@ namespace MusicXml
             //value
             public static string VALUE_ACCIDENTAL_FLAT = "flat";
             public static string VALUE_ACCIDENTAL_SHARP = "sharp";
-            public static string VALUE_ACCIDENTAL_NATURE = "natural";
+            public static string VALUE_ACCIDENTAL_NATURAL = "natural";
             public static string VALUE_STEM_UP = "up";
             public static string VALUE_STEM_DOWN = "down";
             public static string VALUE_NO = "no";
